@@ -47,9 +47,8 @@ namespace Subassembly
 			}
 			else
 			{
-				// Proxy exists but no template: keep the old proxy without comparing times, and
-				// also without loading it, so all fields stay null.
-				return;
+				// Proxy exists but no template: keep the old proxy without comparing times; it is
+				// loaded below.
 			}
 
 			if(shouldCompileProxyDll)

@@ -83,6 +83,14 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ExistingProxyIsLoadedWithoutTemplate()
+		{
+			Run();
+			File.Delete(Template);
+			Assert.Equal(Calls(""), Run());
+		}
+
+		[Fact]
 		public void TemplateThatDoesNotCompileFailsAndLeavesNoProxy()
 		{
 			Run();
