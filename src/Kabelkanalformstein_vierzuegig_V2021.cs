@@ -21,8 +21,8 @@ namespace Subassembly
 
 		#region Constructor
 		/// <summary>
-		/// Runs once per type; if the proxy is never loaded, the cached MethodInfo fields stay null
-		/// and every public method below throws on first use.
+		/// Runs once per type; if the proxy cannot be built or loaded, the type's initialization
+		/// fails with the cause and no public method below can be used.
 		/// </summary>
 		static Kabelkanalformstein_vierzuegig_V2021 ()
 		{
@@ -65,7 +65,7 @@ namespace Subassembly
 				string[] assembliesReferenced = new string[] { codeAssemblyinWindowsFormDll, codeAssemblyinCSharpDll, codeAssemblyinSystemDll};
 
 				// The old file is removed first so a failed compile leaves no stale proxy behind;
-				// the following load then fails quietly.
+				// the compile then throws before any load.
 				if (File.Exists(proxyDllPath))
 					File.Delete(proxyDllPath);
 				CompileCodes(srcCodes, assembliesReferenced, proxyDllPath);
@@ -76,8 +76,8 @@ namespace Subassembly
 
 		private static void InitializeMethods(string dllFile)
 		{
-			// Any load, lookup or construction failure is swallowed, leaving the fields null or
-			// partly set.
+			// Any load, lookup or construction failure is passed on, so the type's initialization
+			// fails with its cause.
 			try
 			{
 				var ass = System.Reflection.Assembly.LoadFrom(dllFile);
@@ -90,6 +90,7 @@ namespace Subassembly
 			}
 			catch(Exception)
 			{
+				throw;
 			}
 		}
 
