@@ -80,8 +80,8 @@ namespace Subassembly
 			// fails with its cause.
 			try
 			{
-				var ass = System.Reflection.Assembly.LoadFrom(dllFile);
-				var type = ass.GetType("Autodesk.SubassemblyComposer.CivilRuntime.Kabelkanalformstein_vierzuegig_V2021", true);
+				var assembly = System.Reflection.Assembly.LoadFrom(dllFile);
+				var type = assembly.GetType("Autodesk.SubassemblyComposer.CivilRuntime.Kabelkanalformstein_vierzuegig_V2021", true);
 				_DrawMethod = type.GetMethod("Draw");
 				_GetLogicalNamesMethod = type.GetMethod("GetLogicalNames");
 				_GetInputParametersMethod = type.GetMethod("GetInputParameters");
@@ -100,10 +100,10 @@ namespace Subassembly
 			CompilerParameters compilerParameters = new CompilerParameters(assembliesReferenced, outputDLLPath, true);
 			compilerParameters.GenerateExecutable = false;
 
-			using (CSharpCodeProvider csharpCodePrivoder = new CSharpCodeProvider())
+			using (CSharpCodeProvider csharpCodeProvider = new CSharpCodeProvider())
 			{
 				// Do the compile
-				CompilerResults compile = csharpCodePrivoder.CompileAssemblyFromSource(compilerParameters, sourceCodes);
+				CompilerResults compile = csharpCodeProvider.CompileAssemblyFromSource(compilerParameters, sourceCodes);
 
 				// Warnings are ignored; only errors abort, and this exception escapes the static
 				// constructor as a type-initialization failure.
