@@ -58,7 +58,11 @@ namespace Subassembly
 				srcCodes = srcCodes.Replace("%XamlFileName_Proxy%", "e8f2722c05e64b9a891d71297fdf9dc8");
 				srcCodes = srcCodes.Replace("%Version_Proxy%", "13.0.1361.0");
 
-				string[] assembliesReferenced = new string[] { "System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll"};
+				string codeAssemblyinWindowsFormDll = "System.Windows.Forms.dll";
+				string codeAssemblyinCSharpDll = "Microsoft.CSharp.dll";
+				string codeAssemblyinSystemDll = "System.dll";
+
+				string[] assembliesReferenced = new string[] { codeAssemblyinWindowsFormDll, codeAssemblyinCSharpDll, codeAssemblyinSystemDll};
 
 				// The old file is removed first so a failed compile leaves no stale proxy behind;
 				// the compile then throws before any load.
